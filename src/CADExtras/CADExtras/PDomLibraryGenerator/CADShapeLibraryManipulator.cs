@@ -1,0 +1,9 @@
+namespace CADExtras
+{
+	public enum CADShapeManipulatorStatus
+	{
+		Unchanged,
+		Modified,
+		Removed
+	}
+}
