@@ -45,10 +45,10 @@ namespace CADExtras
             }
             PolylineJoiner3D joiner = new PolylineJoiner3D(pieces);
             joiner.JoinPolylines(CamBamConfig.Defaults.GeneralTolerance);
-            List<Entity> result = new List<Entity>();
-            foreach (Polyline p in joiner.Polylines)
-                if (!joiner.UsedPolylines.Contains(p))
-                    result.Add(p);
+            List<Entity> result = new List<Entity>(joiner.JoinedPolylines);
+            for (int i = 0; i < joiner.Polylines.Count; i++)
+                if (!joiner.UsedPolylinesIndex.ContainsKey(i))
+                    result.Add(joiner.Polylines[i]);
             AddToDrawing(view, result, "Edge Detect");
         }
 
