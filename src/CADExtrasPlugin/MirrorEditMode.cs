@@ -25,7 +25,7 @@ namespace CADExtras
                 m.m[1, 1] = -m.m[0, 0];
                 m.m[3, 0] = o.X - (o.X * m.m[0, 0] + o.Y * m.m[1, 0]);
                 m.m[3, 1] = o.Y - (o.X * m.m[0, 1] + o.Y * m.m[1, 1]);
-                CamBamUI.MainUI.UndoBuffer.AddUndoPoint("Mirror");
+                CamBamUI.MainUI.UndoBuffer.AddUndoPoint("");
                 foreach (Entity ent in _ActiveView.Selection)
                     ent.Transform = ent.Transform * m;
                 _ActiveView.RefreshView();

@@ -49,7 +49,7 @@ namespace CADExtras
             for (int i = 0; i < joiner.Polylines.Count; i++)
                 if (!joiner.UsedPolylinesIndex.ContainsKey(i))
                     result.Add(joiner.Polylines[i]);
-            AddToDrawing(view, result, "Edge Detect");
+            AddToDrawing(view, result);
         }
 
         // For each selected line or polyline, a 3D polyline along it, a point every pitch, each at the
@@ -108,14 +108,14 @@ namespace CADExtras
                 }
                 result.Add(projected);
             }
-            AddToDrawing(view, result, "Project Lines to Surface");
+            AddToDrawing(view, result);
         }
 
-        static void AddToDrawing(ICADView view, List<Entity> entities, string undo_action)
+        static void AddToDrawing(ICADView view, List<Entity> entities)
         {
             if (entities.Count == 0)
                 return;
-            CamBamUI.MainUI.UndoBuffer.AddUndoPoint(undo_action);
+            CamBamUI.MainUI.UndoBuffer.AddUndoPoint("");
             view.CADFile.Add(entities, view.CADFile.EnsureActiveLayer(true));
             view.RefreshView();
         }

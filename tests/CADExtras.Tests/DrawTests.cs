@@ -137,6 +137,7 @@ namespace CADExtras.Tests
             List<Polyline> features = host.Entities.Skip(6).Cast<Polyline>().ToList();
             // pyramid: 4 sides of 40 and 4 ridges to the apex 20 up; flat square: its border of 4 x 20
             Assert.Equal(4 * 40 + 4 * Math.Sqrt(3 * 20 * 20) + 4 * 20, features.Sum(p => p.GetPerimeter()), 6);
+            Assert.Single(features, p => p.Closed && p.Points.Count == 4 && p.Points.All(q => q.Point.Z == 5));
             Assert.Single(host.UI.UndoBuffer.UndoPoints);
         }
 

@@ -15,6 +15,7 @@ namespace CADExtras.Tests
         [Fact]
         public void InitPluginAddsItsMenusAndReadsTheSettings()
         {
+            CADExtrasConfig.Defaults = null;
             Host host = new Host();
             Assert.Single(host.UI.Menus.mnuPlugins.DropDownItems);
             Assert.Equal(new[] { 5, 1, 1, 2 }, host.Plugin.DropDownItems.Cast<ToolStripMenuItem>().Select(m => m.DropDownItems.Count));
