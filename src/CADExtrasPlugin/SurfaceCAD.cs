@@ -87,8 +87,10 @@ namespace CADExtras
                 double length = SpiralGenerator.Length(xp);
                 double z0 = path.Points[0].Point.Z, z1 = path.Points[path.Points.Count - 1].Point.Z;
                 Polyline projected = new Polyline();
-                for (double s = 0; ; s = Math.Min(s + pitch, length))
+                int steps = Math.Max(1, (int)Math.Ceiling(length / pitch));
+                for (int i = 0; i <= steps; i++)
                 {
+                    double s = (i < steps) ? i * pitch : length;
                     double direction;
                     Point2F p = SpiralGenerator.PointAlong(xp, s, out direction);
                     double z = (length > 0) ? z0 + (z1 - z0) * s / length : z0;
@@ -103,8 +105,6 @@ namespace CADExtras
                         }
                     }
                     projected.Points.Add(new PolylineItem(new Point3F(p.X, p.Y, z), 0));
-                    if (s >= length)
-                        break;
                 }
                 result.Add(projected);
             }

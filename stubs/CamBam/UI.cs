@@ -200,39 +200,35 @@ namespace CamBam.UI
             base.OnMouseDown(e);
             Focus();
             if (_mode != null)
-            {
-                _mode.OnMouseDown(this, e);
-                AfterEditEvent();
-            }
+                ToEditMode(m => m.OnMouseDown(this, e));
             else if (e.Button == MouseButtons.Left)
                 Pick((Point2F)ToDrawing(this, e.Location));
+        }
+
+        void ToEditMode(Func<EditMode, bool> handler)
+        {
+            if (_mode == null)
+                return;
+            handler(_mode);
+            AfterEditEvent();
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
-            if (_mode == null)
-                return;
-            _mode.OnMouseMove(this, e);
-            AfterEditEvent();
+            ToEditMode(m => m.OnMouseMove(this, e));
         }
 
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
-            if (_mode == null)
-                return;
-            _mode.OnMouseUp(this, e);
-            AfterEditEvent();
+            ToEditMode(m => m.OnMouseUp(this, e));
         }
 
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
-            if (_mode == null)
-                return;
-            _mode.OnKeyDown(this, e);
-            AfterEditEvent();
+            ToEditMode(m => m.OnKeyDown(this, e));
         }
 
         // A click adds the entity nearest to it to the selection (a second click takes it out); empty space clears it.
