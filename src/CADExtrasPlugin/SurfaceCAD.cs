@@ -62,8 +62,9 @@ namespace CADExtras
                 Surface surface = ent as Surface;
                 if (surface == null)
                     continue;
+                List<Point3F> pts = surface.Points.ConvertAll(p => p * surface.Transform);
                 foreach (TriangleFace f in surface.Faces)
-                    triangles.Add(new Point3F[] { surface.Points[f.A] * surface.Transform, surface.Points[f.B] * surface.Transform, surface.Points[f.C] * surface.Transform });
+                    triangles.Add(new Point3F[] { pts[f.A], pts[f.B], pts[f.C] });
             }
             List<Entity> result = new List<Entity>();
             foreach (Entity ent in view.Selection)
