@@ -319,17 +319,18 @@ namespace CADExtras
 				else if (cp1.end == CoincidEnd.second && cp2.end == CoincidEnd.first)
 				{
 					// join the end of newpoly with the beginning of po2
+					int dir = Polyline.BulgeDirection(po2.Transform);
 					int start = 0;
 					if (cp2.Dist < same_tolerance)
 					{
 						// join on the same point, do not duplicate the point but change the bulge
 						if (identity)
 						{
-							newpoly.Points[newpoly.Points.Count - 1] = new PolylineItem(po2.Points[0].Point, po2.Points[0].Bulge);
+							newpoly.Points[newpoly.Points.Count - 1] = new PolylineItem(po2.Points[0].Point, po2.Points[0].Bulge * dir);
 						}
 						else
 						{
-							newpoly.Points[newpoly.Points.Count - 1] = new PolylineItem(po2.Points[0].Point * po2.Transform, po2.Points[0].Bulge);
+							newpoly.Points[newpoly.Points.Count - 1] = new PolylineItem(po2.Points[0].Point * po2.Transform, po2.Points[0].Bulge * dir);
 						}
 						start = 1;
 					}
@@ -337,11 +338,11 @@ namespace CADExtras
 					{
 						if (identity)
 						{
-							newpoly.Points.Add(new PolylineItem(po2.Points[i].Point, po2.Points[i].Bulge));
+							newpoly.Points.Add(new PolylineItem(po2.Points[i].Point, po2.Points[i].Bulge * dir));
 						}
 						else
 						{
-							newpoly.Points.Add(new PolylineItem(po2.Points[i].Point * po2.Transform, po2.Points[i].Bulge));
+							newpoly.Points.Add(new PolylineItem(po2.Points[i].Point * po2.Transform, po2.Points[i].Bulge * dir));
 						}
 					}
 					// do not forget to join cp1 and cp2 graphs, because the polyline is changed
@@ -547,9 +548,9 @@ namespace CADExtras
 			}
 			public int Compare(IndexPair a, IndexPair b)
 			{
-				if (a.PolyIndex == 0 && b.PolyIndex == 0) return 0;
-				if (a.PolyIndex == 0) return 1;
-				if (b.PolyIndex == 0) return -1;
+				if (a.PolyIndex < 0 && b.PolyIndex < 0) return 0;
+				if (a.PolyIndex < 0) return 1;
+				if (b.PolyIndex < 0) return -1;
 				// try distance
 				if (Math.Abs(a.Dist - b.Dist) > CamBamConfig.Defaults.GeneralTolerance * 10f)
 				{

@@ -70,7 +70,8 @@ namespace CADExtras
                             {
                                 double dist_to_intersect = this.FilletRadius / htan;
                                 if ((prev_line.Length + CamBamConfig.Defaults.GeneralTolerance < dist_to_intersect) ||
-                                    (curr_line.Length + CamBamConfig.Defaults.GeneralTolerance < dist_to_intersect))
+                                    (curr_line.Length + CamBamConfig.Defaults.GeneralTolerance < dist_to_intersect) ||
+                                    (dist_to_intersect < CamBamConfig.Defaults.GeneralTolerance))
                                     continue;
 
                                 modified = true;
@@ -84,13 +85,16 @@ namespace CADExtras
                                 {
                                     if (prev_line == xp.FirstSegment)
                                         xp.FirstSegment = fillet;
-                                    else
+                                    else if (prev_line != xp.LastSegment)
                                     {
                                         fillet.PrevSegment = prev_line.PrevSegment;
                                         prev_line.PrevSegment.NextSegment = fillet;
                                     }
                                     if (prev_line == xp.LastSegment)
-										xp.LastSegment = fillet.PrevSegment;
+                                    {
+										xp.LastSegment = prev_line.PrevSegment;
+                                        xp.LastSegment.NextSegment = null;
+                                    }
                                 }
                                 else
                                 {

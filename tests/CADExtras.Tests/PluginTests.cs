@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using CamBam;
 using CamBam.CAD;
@@ -43,6 +44,19 @@ namespace CADExtras.Tests
             Assert.Equal(2, filleted.Points.Count(p => p.Bulge != 0));
             Assert.Contains(filleted.Points, p => p.Point.X == 50 && p.Point.Y == 40);
             Assert.Contains(filleted.Points, p => p.Point.X == 10 && p.Point.Y == 40);
+
+            // radius 30: the first corner's fillet takes the whole closing side; the chain must end where it did
+            CADFillet fillet = new CADFillet(host.UI.ActiveView, 30);
+            Task<Polyline> run = Task.Run(() => fillet.FilletPolyline(rect));
+            Assert.True(run.Wait(10000));
+            Assert.True(run.Result.Closed);
+            Assert.Equal(20 + 30 * Math.PI, run.Result.GetPerimeter(), 6);
+
+            // a straight-through vertex is no corner: nothing to fillet
+            Polyline straight = new Polyline();
+            for (int x = 0; x <= 20; x += 10)
+                straight.Points.Add(new PolylineItem(new Point3F(x, 0, 0), 0));
+            Assert.Null(fillet.FilletPolyline(straight));
         }
 
         [Fact]
@@ -83,6 +97,19 @@ namespace CADExtras.Tests
             Assert.Single(joined.Points, p => Math.Abs(p.Bulge) == 0.5);
             Assert.Equal(length, joined.GetPerimeter(), 9);
             Assert.Equal(pieces.Take(3), joiner.UsedPolylines.OrderBy(p => pieces.IndexOf(p)));
+
+            // the first piece's start meets the second's end exactly and the third's end 0.5 away: the closest pair joins
+            joiner = new PolylineJoiner3D(new List<Polyline> { Piece(0, 0, 0, -10, 0, 0), Piece(0, 10, 0, 0, 0, 0), Piece(10, 0, 0, 0.5, 0, 0) });
+            joiner.JoinPolylines(1);
+            Assert.Equal(new[] { 0, 1 }, joiner.UsedPolylinesIndex.Keys.Cast<int>().OrderBy(i => i));
+
+            // an arc on a mirrored piece, joined at its start, turns the other way
+            Polyline mirrored = Piece(-10, 0, 0, -20, 0, 0, 1);
+            mirrored.Transform = Matrix4x4F.Identity;
+            mirrored.Transform.m[0, 0] = -1;
+            joiner = new PolylineJoiner3D(new List<Polyline> { Piece(0, 0, 0, 10, 0, 0), mirrored });
+            joiner.JoinPolylines(0.001);
+            Assert.Equal(new[] { 0.0, -1, 0 }, Assert.Single(joiner.JoinedPolylines).Points.Select(p => p.Bulge));
         }
 
         [Fact]
