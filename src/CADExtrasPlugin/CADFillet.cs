@@ -85,15 +85,15 @@ namespace CADExtras
                                 {
                                     if (prev_line == xp.FirstSegment)
                                         xp.FirstSegment = fillet;
-                                    else if (prev_line != xp.LastSegment)
+                                    else if (prev_line == xp.LastSegment)
+                                    {
+                                        xp.LastSegment = prev_line.PrevSegment;
+                                        xp.LastSegment.NextSegment = null;
+                                    }
+                                    else
                                     {
                                         fillet.PrevSegment = prev_line.PrevSegment;
                                         prev_line.PrevSegment.NextSegment = fillet;
-                                    }
-                                    if (prev_line == xp.LastSegment)
-                                    {
-										xp.LastSegment = prev_line.PrevSegment;
-                                        xp.LastSegment.NextSegment = null;
                                     }
                                 }
                                 else
