@@ -205,7 +205,7 @@ namespace CADExtras
 				}
 			}
 			// Sort over distance and perimeter!
-			pairs.Sort(new CoincidPairComparer(Polylines));
+			pairs.Sort(new IndexPairComparer(Polylines));
 			return pairs;
 		}
 
@@ -434,7 +434,7 @@ namespace CADExtras
 				}
 				else
 				{
-					res = cp.CPPfP(i, e);
+					res = cp.CPForPoly(i, e);
 					if (res != null)
 					{
 						return res;
@@ -502,7 +502,7 @@ namespace CADExtras
 				Point = point;
 			}
 			// CP point in polyindex from... pointendindex
-			public CoincidPair CPPfP(int i, CoincidEnd e)
+			public CoincidPair CPForPoly(int i, CoincidEnd e)
 			{
 				if (PolyIndex == i && end == e)
 				{
@@ -512,7 +512,7 @@ namespace CADExtras
 				CoincidPair res;
 				foreach (CoincidPair cp in pairsover)
 				{
-					res = cp.CPPfP(i, e);
+					res = cp.CPForPoly(i, e);
 					if (res != null)
 					{
 						return res;
@@ -537,11 +537,11 @@ namespace CADExtras
 			}
 		}
 
-		private class CoincidPairComparer : IComparer<IndexPair>
+		private class IndexPairComparer : IComparer<IndexPair>
 		{
 			private List<Polyline> Polylines;
 			private Dictionary<int, double> PerimeterDict;
-			public CoincidPairComparer(List<Polyline> polys)
+			public IndexPairComparer(List<Polyline> polys)
 			{
 				Polylines = polys;
 				PerimeterDict = new Dictionary<int, double>();
