@@ -30,8 +30,8 @@ namespace CADExtras
             ui.Menus.mnuPlugins.DropDownItems.Add(item);
 
             #region Draw sub-menu
-            ToolStripMenuItem item1 = new ToolStripMenuItem(StringCodec.DecodeBase64("RAByAGEAdwA="));
-            item.DropDownItems.Add(item1);
+            ToolStripMenuItem itemDraw = new ToolStripMenuItem(StringCodec.DecodeBase64("RAByAGEAdwA="));
+            item.DropDownItems.Add(itemDraw);
 
             {
                 ToolStripMenuItem tmp = new ToolStripMenuItem(StringCodec.DecodeBase64(""));
@@ -56,7 +56,7 @@ namespace CADExtras
                     CamBam.UI.CamBamUI.MainUI.ActiveView.RepaintEditMode();
 
                 };
-                item1.DropDownItems.Add(tmp);
+                itemDraw.DropDownItems.Add(tmp);
             }
             {
                 ToolStripMenuItem tmp = new ToolStripMenuItem();
@@ -91,7 +91,7 @@ namespace CADExtras
                     CamBam.UI.CamBamUI.MainUI.ActiveView.RepaintEditMode();
 
                 };
-                item1.DropDownItems.Add(tmp);
+                itemDraw.DropDownItems.Add(tmp);
             }
             {
                 ToolStripMenuItem tmp = new ToolStripMenuItem();
@@ -117,22 +117,22 @@ namespace CADExtras
                     double radius = CADExtrasConfig.Defaults.FlatSpiralRadius;
                     double stepover = CADExtrasConfig.Defaults.FlatSpiralStepover;
                     RotationDirection drn = CADExtrasConfig.Defaults.SpiralDirection;
-                    foreach (ShapeListItem item2 in list)
+                    foreach (ShapeListItem shapeItem in list)
                     {
-                        if (item2.Shape is Polyline)
+                        if (shapeItem.Shape is Polyline)
                         {
-                            CamBam.CAD.Polyline spiral = SpiralGenerator.GenerateSpiralPath((Polyline)item2.Shape, radius, stepover, drn);
+                            CamBam.CAD.Polyline spiral = SpiralGenerator.GenerateSpiralPath((Polyline)shapeItem.Shape, radius, stepover, drn);
                             CamBamUI.MainUI.InsertEntity(spiral);
                         }
-                        else if (item2.Shape is Region)
+                        else if (shapeItem.Shape is Region)
                         {
-                            Region item3 = (Region)item2.Shape;
-                            CamBam.CAD.Polyline spiral = SpiralGenerator.GenerateSpiralPath(item3.OuterCurve, radius, stepover, drn);
+                            Region region = (Region)shapeItem.Shape;
+                            CamBam.CAD.Polyline spiral = SpiralGenerator.GenerateSpiralPath(region.OuterCurve, radius, stepover, drn);
                             CamBamUI.MainUI.InsertEntity(spiral);
                         }
                     }
                 };
-                item1.DropDownItems.Add(tmp);
+                itemDraw.DropDownItems.Add(tmp);
             }
             {
                 ToolStripMenuItem tmp = new ToolStripMenuItem();
@@ -162,21 +162,21 @@ namespace CADExtras
                     double start_angle = -15.0 * Math.PI / 180.0;
                     double max_angle = 195.0 * Math.PI / 180.0;
 
-                    foreach (ShapeListItem item2 in list)
+                    foreach (ShapeListItem shapeItem in list)
                     {
-                        if (item2.Shape is Polyline)
+                        if (shapeItem.Shape is Polyline)
                         {
                             List<Polyline> cutList = SpiralGenerator.GenerateTrochoidalPath2(
-                                (Polyline)item2.Shape,
+                                (Polyline)shapeItem.Shape,
                                 radius, stepover, drn, start_angle, max_angle);
                             CamBamUI.MainUI.ActiveView.CADFile.Add(cutList);
                         }
-                        else if (item2.Shape is Region)
+                        else if (shapeItem.Shape is Region)
                         {
-                            Region item3 = (Region)item2.Shape;
+                            Region region = (Region)shapeItem.Shape;
 
                             List<Polyline> cutList = SpiralGenerator.GenerateTrochoidalPath2(
-                                item3.OuterCurve,
+                                region.OuterCurve,
                                 radius, stepover, drn, start_angle, max_angle);
                             CamBamUI.MainUI.ActiveView.CADFile.Add(cutList);
                         }
@@ -184,7 +184,7 @@ namespace CADExtras
 
                     CamBamUI.MainUI.ActiveView.RefreshView();
                 };
-                item1.DropDownItems.Add(tmp);
+                itemDraw.DropDownItems.Add(tmp);
             }
             {
                 ToolStripMenuItem tmp = new ToolStripMenuItem(StringCodec.DecodeBase64(""));
@@ -208,7 +208,7 @@ namespace CADExtras
                     CamBam.UI.CamBamUI.MainUI.ActiveView.SetEditMode(tEM);
                     CamBam.UI.CamBamUI.MainUI.ActiveView.RepaintEditMode();
                 };
-                item1.DropDownItems.Add(tmp);
+                itemDraw.DropDownItems.Add(tmp);
             }
             #endregion
             #region Edit sub-menu
