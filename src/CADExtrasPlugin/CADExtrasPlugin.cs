@@ -291,8 +291,7 @@ namespace CADExtras
             if (resp == null)
                 return;
             double radius = (double)resp;
-            CADFillet manipulator;
-            manipulator = new CADFillet(CamBamUI.MainUI.ActiveView, radius);
+            CADFillet manipulator = new CADFillet(CamBamUI.MainUI.ActiveView, radius);
             manipulator.FilletShapes();
             manipulator.MergeChangesToDrawing(CamBamUI.MainUI.ActiveView, StringCodec.DecodeBase64(""));
         }
