@@ -9,9 +9,6 @@ namespace CADExtras {
 	using CamBam.UI;
 	
 	
-	/// <summary>
-	/// Represents the TangentEditMode class.
-	/// </summary>
 	public class TangentEditMode : CamBam.CAD.EditMode {
 		
 		private ObjectSnapPointSelectEditMode _pointSelect;
@@ -21,9 +18,6 @@ namespace CADExtras {
 		protected CamBam.CAD.XPolyline _xsnap_poly_1;
 		protected CamBam.CAD.XPolySegArc _snap_segment;
 		
-		/// <summary>
-		/// TangentEditMode.TangentEditMode(v As ICADView)
-		/// </summary>
 		public TangentEditMode(CamBam.UI.ICADView iv) : 
 				base(iv) {
 			this._pointSelect = new ObjectSnapPointSelectEditMode(iv);
@@ -41,9 +35,6 @@ namespace CADExtras {
 			}
 		}
 		
-		/// <summary>
-		/// TangentEditMode.Repeat()
-		/// </summary>
 		public override bool Repeat() {
 			this._p1 = CamBam.Geom.Point3F.Undefined;
 			this._p2 = CamBam.Geom.Point3F.Undefined;
@@ -166,9 +157,6 @@ namespace CADExtras {
 			return base.OnMouseUp(sender, e);
 		}
 		
-		/// <summary>
-		/// TangentEditMode.ReturnOK()
-		/// </summary>
 		public override void ReturnOK() {
 			this.ReturnValue = new CamBam.CAD.Line(this._p1, this._p2);
 			base.ReturnOK();
